@@ -1,0 +1,15 @@
+namespace App.Droid {
+    
+    
+    public partial class Resource {
+        
+        public partial class Style {
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace App.Code
+{
+    public class IAudioRecorder
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using Xamarin.Forms;
+using Xamarin.Essentials;
+
+namespace App.Code.Providers
+{
+    public class ToastMessageProvider
+    {
+        private IToastMessage _toastMessager;
+        private readonly ILogger _logger;
+
+        public ToastMessageProvider(ILogger logger)
+        {
+            _logger = logger;
+
+            _toastMessager = DependencyService.Get<IToastMessage>();
+        }
+
+        public void Clear()
+        {
+            _toastMessager.Clear();
+        }
+
+        public void Show(string message, int duration = 3)
+        {
+            if (!string.IsNullOrEmpty(message) && !App.IsShowingErrorActionSheet)
+            {
+                _toastMessager.Show(message, duration, DeviceDisplay.MainDisplayInfo.Density);
+            }
+        }
+    }
+}
