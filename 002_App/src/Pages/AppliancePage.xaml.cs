@@ -25,7 +25,7 @@ namespace App.Pages
             
             if (e.Item is Code.Models.ApplianceListModel item)
             {
-                await Navigation.PushAsync(new ApplianceContentPage(new Code.HtmlContent(item.ContentFile), item.Name, item.DisplayToastMessage));
+                await Navigation.PushAsync(new ApplianceProductContentPage(new Code.HtmlContent(item.ContentFile), item.Name, item.DisplayToastMessage));
             }
             
             applianceItems.SelectedItem = null;

@@ -3,13 +3,13 @@ namespace App.Pages
     using System;
     using System.Linq;
     using System.Threading.Tasks;
-    using App.Code;
-    using App.Code.Base;
-    using App.Code.Extensions;
-    using App.Code.Models;
-    using App.Code.Models.Extensions;
-    using App.Code.Providers;
-    using App.Views;
+    using global::App.Code;
+    using global::App.Code.Base;
+    using global::App.Code.Extensions;
+    using global::App.Code.Models;
+    using global::App.Code.Models.Extensions;
+    using global::App.Code.Providers;
+    using global::App.Views;
     using Rensatia.Acoustic.App.Code.Controls;
     using Microsoft.AppCenter.Analytics;
     using Plugin.AudioRecorder;
@@ -17,7 +17,7 @@ namespace App.Pages
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using App.Code.Acoustic;
+    using global::App.Code.Acoustic;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MeasurePage : Code.Base.ContentPage

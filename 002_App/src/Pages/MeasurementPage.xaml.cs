@@ -1,6 +1,5 @@
 using App.Code.Base;
 using App.Code.Models;
-using App.Code.Models.Events;
 using App.Code.Models.Extensions;
 using Rensatia.Acoustic.App.Code.Controls;
 using Rg.Plugins.Popup.Services;

@@ -38,7 +38,7 @@ namespace App.Pages
             {
                 var mi = (MenuItem)sender;
 
-                var files = Directory.GetFiles(AppSettings.DataPath, $"{mi.CommandParameter}.*");
+                var files = Directory.GetFiles(Path.Combine(AppSettings.DataPath, "Measurements"), $"{mi.CommandParameter}.*");
 
                 foreach (var fileName in files)
                 {

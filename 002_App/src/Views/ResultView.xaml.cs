@@ -92,7 +92,7 @@ namespace App.Views
             {
                 if (item.HasDetails)
                 {
-                    await this.Navigation.PushAsync(new ApplianceContentPage(
+                    await this.Navigation.PushAsync(new ApplianceProductContentPage(
                         new HtmlContent(item.Product.ContentFile), item.Product.Name, null));
                 }
                 else

@@ -2,6 +2,7 @@ using App.Code.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific.AppCompat;
 using Xamarin.Essentials;
+using Application = Xamarin.Forms.Application;
 
 namespace App.Code.Base
 {

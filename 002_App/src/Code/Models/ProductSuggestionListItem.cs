@@ -7,5 +7,9 @@ namespace App.Code.Models
         public int Amount { get; set; }
 
         public string Dimension { get; set; }
+
+        public string DisplayTitle => $"{Amount} x {Product.Name}";
+
+        public bool HasDetails => !string.IsNullOrEmpty(Product.ContentFile);
     }
 }

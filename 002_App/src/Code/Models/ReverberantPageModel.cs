@@ -1,4 +1,3 @@
-using App.Code.ContentView;
 using App.Code.Extensions;
 using App.Code.Localization;
 using App.Code.Providers;

@@ -1,3 +1,4 @@
+using App.Code.Enums;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 
@@ -26,6 +27,11 @@ namespace App.Code.Providers
             {
                 _toastMessager.Show(message, duration, DeviceDisplay.MainDisplayInfo.Density);
             }
+        }
+
+        public void Show(string message, ToastMessageDurationEnum duration)
+        {
+            Show(message, duration == ToastMessageDurationEnum.Short ? 2 : 5);
         }
     }
 }

@@ -1,0 +1,9 @@
+namespace App.Code.Behaviors
+{
+    public interface IValidationBehavior
+    {
+        bool IsValid { get; }
+
+        bool Validate();
+    }
+}

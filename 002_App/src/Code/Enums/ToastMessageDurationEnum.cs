@@ -1,0 +1,8 @@
+namespace App.Code.Enums
+{
+    public enum ToastMessageDurationEnum
+    {
+        Short,
+        Long
+    }
+}

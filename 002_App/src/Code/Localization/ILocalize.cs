@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace App.Code.Localization
+{
+    public interface ILocalize
+    {
+        CultureInfo GetCurrentCultureInfo();
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace App.Code
+{
+    public interface ILogger
+    {
+        void Warn(string message);
+
+        void Error(string message, Exception exception);
+    }
+
+    public interface ILogManager
+    {
+        ILogger GetLogger(string name);
+    }
+}
