@@ -17,16 +17,20 @@ namespace App.Tests
     public sealed class AppDriver : IDisposable
     {
         readonly TextWriter console = Console.Out;
+        readonly TextWriter error = Console.Error;
         readonly StringBuilder output = new StringBuilder();
 
-        public AppDriver(string audioInput = null, string backendUrl = "http://127.0.0.1:9/", string home = null)
+        public AppDriver(string audioInput = null, string backendUrl = "http://127.0.0.1:9/", string home = null, bool installData = false)
         {
             Home = home ?? Directory.CreateTempSubdirectory("device").FullName;
+            if (installData)
+                CopyFolder(BackendServer.Release, Path.Combine(Home, "Documents", "AppData"));
             Environment.SetEnvironmentVariable("DEVICE_HOME", Home);
             Environment.SetEnvironmentVariable("LANG", "de_DE.UTF-8");
             Environment.SetEnvironmentVariable("AUDIO_INPUT", audioInput);
             Environment.SetEnvironmentVariable("BACKEND_URL", backendUrl);
             Console.SetOut(new Tee(output, console));
+            Console.SetError(new Tee(output, error));
             Launcher.Program.Start();
             Launcher.Program.Settle();
         }
@@ -35,6 +39,7 @@ namespace App.Tests
 
         public string DataPath => Path.Combine(Home, "Documents");
 
+        /// <summary>Standard output and standard error: toasts, alerts, the browser, the log.</summary>
         public string Output
         {
             get { lock (output) return output.ToString(); }
@@ -66,10 +71,21 @@ namespace App.Tests
             return value;
         }
 
+        static void CopyFolder(string from, string to)
+        {
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+        }
+
         public void Dispose()
         {
             ActivityThread.Stop();
             Console.SetOut(console);
+            Console.SetError(error);
         }
 
         sealed class Tee : TextWriter
