@@ -415,7 +415,8 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Focuses an entry (the one focused before loses focus) and types its text.</summary>
         public string Type(string target, string text) => Looper.MainLooper.Invoke(() =>
         {
-            if (!(Find(target) is Entry entry))
+            var entry = Touchable().OfType<Entry>().FirstOrDefault(e => Matches(e, target));
+            if (entry == null)
                 return $"no entry '{target}'";
             Focus(entry);
             entry.Text = text;
@@ -473,9 +474,11 @@ namespace Xamarin.Forms.Platform.Android
             var space = command.IndexOf(' ');
             var verb = space < 0 ? command : command.Substring(0, space);
             var rest = space < 0 ? null : command.Substring(space + 1).Trim();
-            var equals = rest?.IndexOf(" = ") ?? -1;
+            var equals = rest?.IndexOf(" =") ?? -1;
             var target = equals < 0 ? rest : rest.Substring(0, equals).Trim();
-            var value = equals < 0 ? null : rest.Substring(equals + 3);
+            var value = equals < 0 ? null : rest.Substring(equals + 2);
+            if (value != null && value.StartsWith(" "))
+                value = value.Substring(1);
             switch (verb)
             {
                 case "tap": return Tap(target);

@@ -86,7 +86,7 @@ namespace App.Pages
             updateReferenceNoiseLevelLabelCounter++;
             refreshValueCounter++;
 
-            if (refreshValueCounter == 0 || refreshValueCounter > 2)
+            if (refreshValueCounter == 0 || refreshValueCounter > 2 || value == null)
             {
                 Model.Value = value;
                 Model.MinValue = minValue;

@@ -1,0 +1,83 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace App.Tests
+{
+    public class NoiseLevelTests
+    {
+        static readonly Regex Readings = new Regex(@"== NoiseLevelPage ==\s+\(info\.svg\)\s+(\S+)\s+dB.*?MIN\s+(\S+)\s+dB\s+AVG\s+(\S+)\s+dB\s+MAX\s+(\S+)\s+dB", RegexOptions.Singleline);
+
+        static double[] Read(AppDriver app)
+        {
+            var match = Readings.Match(app.WaitForScreen("== NoiseLevelPage =="));
+            return match.Value.Contains("--") ? null : new[] { 1, 2, 3, 4 }.Select(g => double.Parse(match.Groups[g].Value, CultureInfo.GetCultureInfo("de-DE"))).ToArray();
+        }
+
+        static double[] WaitForReading(AppDriver app, Func<double[], bool> condition)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                var values = Read(app);
+                if (values != null && condition(values))
+                    return values;
+                System.Threading.Thread.Sleep(100);
+            }
+            throw new Xunit.Sdk.XunitException("no such reading:\n" + app.Screen);
+        }
+
+        [Fact]
+        public void MeterFollowsTheInputAndStopsAndResetsOnTouch()
+        {
+            using var app = new AppDriver(audioInput: TestAudio.Tone(0.01));
+            app.Do("tab Lautstärke");
+            app.WaitForScreen("-- popup CalibrateView --");
+            app.Do("tap close.svg");
+            var quiet = WaitForReading(app, v => true)[0];
+
+            Environment.SetEnvironmentVariable("AUDIO_INPUT", TestAudio.Tone(0.1));
+            app.Do("tap Reset");
+            app.WaitForOutput("[toast] Die Messwerte wurden zurückgesetzt.");
+            var loud = WaitForReading(app, v => v[0] > quiet + 10);
+            Assert.InRange(loud[0] - quiet, 18, 22);
+            Assert.True(loud[1] <= loud[2] && loud[2] <= loud[3], string.Join(" ", loud));
+
+            app.Do("tap Stopp");
+            app.WaitForOutput("[toast] Die Messung wurde angehalten.");
+            app.Do("tap Reset");
+            app.WaitForScreen("[Start]");
+            Assert.Null(Read(app));
+            app.Do("tap Start");
+            app.WaitForOutput("[toast] Die Messung wurde gestartet.");
+            WaitForReading(app, v => true);
+        }
+
+        [Fact]
+        public void CalibrationOffsetIsSavedAndShownInTheMeter()
+        {
+            var input = TestAudio.Tone(0.01);
+            string home;
+            double calibrated;
+            using (var app = new AppDriver(audioInput: input))
+            {
+                home = app.Home;
+                app.Do("tab Lautstärke");
+                app.WaitForScreen("-- popup CalibrateView --");
+                var raw = WaitForReading(app, v => true)[0];
+                app.Do("step ValueStepper = 3");
+                app.WaitForScreen($"{raw + 3}\ndB\n(+3)");
+                app.Do("tap close.svg");
+                calibrated = WaitForReading(app, v => v[0] == raw + 3)[0];
+            }
+
+            using (var app = new AppDriver(audioInput: input, home: home))
+            {
+                app.Do("tab Lautstärke");
+                Assert.Equal(calibrated, WaitForReading(app, v => true)[0]);
+                Assert.DoesNotContain("CalibrateView", app.Screen);
+            }
+        }
+    }
+}
