@@ -153,8 +153,8 @@ namespace Android.App
         public static Android.Content.Context Context { get; internal set; }
     }
 
-    /// <summary>The system side of an app's start and end: the main launcher activity of the package is
-    /// created on the main thread, and stopped and destroyed there when the app ends.</summary>
+    /// <summary>The system side of an app's start and end: the app runs in the device's locale; the main launcher
+    /// activity of the package is created on the main thread, and stopped and destroyed there when the app ends.</summary>
     public static class ActivityThread
     {
         static Activity current;
@@ -162,8 +162,12 @@ namespace Android.App
         public static Activity Launch(Assembly package)
         {
             var type = package.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            var locale = Java.Util.Locale.Default;
+            var culture = new System.Globalization.CultureInfo(locale.Country.Length > 0 ? locale.Language + "-" + locale.Country : locale.Language);
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
             return Android.OS.Looper.MainLooper.Invoke(() =>
             {
+                System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = culture;
                 current = (Activity)Activator.CreateInstance(type);
                 Application.Context = current;
                 current.PerformCreate(null);

@@ -379,7 +379,7 @@ namespace Xamarin.Forms.Platform.Android
                     gesture.SendTapped(tappable);
                 return null;
             }
-            var row = Touchable().OfType<ListView>().SelectMany(Rows).FirstOrDefault(r => r.Text.Split(new[] { " | " }, StringSplitOptions.None).Any(t => string.Equals(t, target, StringComparison.OrdinalIgnoreCase)));
+            var row = Touchable().OfType<ListView>().SelectMany(Rows).FirstOrDefault(r => r.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
             if (row != null)
             {
                 row.List.NotifyRowTapped(row.Index, row.Cell);
