@@ -40,6 +40,7 @@ namespace Android.OS
         static readonly Lazy<Looper> main = new Lazy<Looper>(() => new Looper());
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         readonly List<Action> idleHandlers = new List<Action>();
+        readonly List<ManualResetEventSlim> idleWaiters = new List<ManualResetEventSlim>();
         readonly Thread thread;
 
         public static Looper MainLooper => main.Value;
@@ -79,6 +80,14 @@ namespace Android.OS
 
         public void Invoke(Action action) => Invoke(() => { action(); return true; });
 
+        /// <summary>Waits until the main thread has run what is queued now and then its idle handlers.</summary>
+        public void WaitForIdle()
+        {
+            var idle = new ManualResetEventSlim();
+            Post(() => idleWaiters.Add(idle));
+            idle.Wait();
+        }
+
         void Loop()
         {
             SynchronizationContext.SetSynchronizationContext(Context);
@@ -88,6 +97,8 @@ namespace Android.OS
                 {
                     foreach (var handler in idleHandlers.ToList())
                         Run(handler);
+                    idleWaiters.ForEach(waiter => waiter.Set());
+                    idleWaiters.Clear();
                     action = queue.Take();
                 }
                 Run(action);

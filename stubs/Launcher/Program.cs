@@ -27,11 +27,11 @@ namespace Launcher
             ActivityThread.Launch(typeof(App.Droid.MainActivity).Assembly);
         }
 
-        /// <summary>Waits until the main thread has run what is queued now.</summary>
+        /// <summary>Waits until the main thread has run what is queued now, and the screen has followed.</summary>
         public static void Settle()
         {
-            Looper.MainLooper.Invoke(() => { });
-            Looper.MainLooper.Invoke(() => { });
+            Looper.MainLooper.WaitForIdle();
+            Looper.MainLooper.WaitForIdle();
         }
 
         public static void Main()

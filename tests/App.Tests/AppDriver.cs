@@ -47,10 +47,24 @@ namespace App.Tests
 
         public string Screen => Xamarin.Forms.Platform.Android.Screen.Current.Render();
 
+        /// <summary>Runs a touch command as soon as what it touches is shown (within 5 s).</summary>
         public void Do(string command)
         {
-            Assert.Null(Xamarin.Forms.Platform.Android.Screen.Current.Execute(command));
+            var clock = Stopwatch.StartNew();
+            string error;
+            while ((error = Xamarin.Forms.Platform.Android.Screen.Current.Execute(command)) != null && clock.Elapsed.TotalSeconds < 5)
+                Thread.Sleep(50);
+            Assert.Null(error);
             Launcher.Program.Settle();
+        }
+
+        /// <summary>On the measure page: calibrates on the input's quiet start, then measures its decay.</summary>
+        public string Measure()
+        {
+            Do("tap Kalibrieren");
+            WaitForScreen("[Messen]");
+            Do("tap Messen");
+            return WaitForScreen("PRODUKTVORSCHLÄGE", 20);
         }
 
         /// <summary>Waits until the screen shows the text, and returns the screen.</summary>

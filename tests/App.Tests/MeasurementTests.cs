@@ -16,10 +16,7 @@ namespace App.Tests
         {
             using var app = new AppDriver(audioInput: TestAudio.Decay(1.0), installData: true);
             app.Do("tap Messen");
-            app.Do("tap Kalibrieren");
-            app.WaitForScreen("[Messen]");
-            app.Do("tap Messen");
-            app.WaitForScreen("PRODUKTVORSCHLÄGE", 20);
+            app.Measure();
             app.Do("tap Speichern");
             Assert.Contains("Name: [Messung (1)]", app.WaitForScreen("-- popup SaveView --"));
             app.Do("type Name =");

@@ -29,10 +29,8 @@ namespace App.Tests
             Assert.Contains("Klassenzimmer\nLänge: 6,0 m\nBreite: 5,0 m\nHöhe: 3,0 m", screen);
             Assert.DoesNotContain("[Messen]", screen);
 
-            app.Do("tap Kalibrieren");
-            app.WaitForOutput("[toast] Erzeugen Sie nach dem Tippen auf Messen");
-            app.Do("tap Messen");
-            screen = app.WaitForScreen("PRODUKTVORSCHLÄGE", 20);
+            screen = app.Measure();
+            Assert.Contains("[toast] Erzeugen Sie nach dem Tippen auf Messen", app.Output);
 
             Assert.InRange(Seconds(screen, "Gemessen"), 1.08, 1.32);
             Assert.Equal(Math.Round(AudioMath.T(3, 6, 5, RequirementGroupEnum.A4), 2), Seconds(screen, "Benötigt"));

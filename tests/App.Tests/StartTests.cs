@@ -12,6 +12,7 @@ namespace App.Tests
 
             var screen = app.WaitForScreen("== ReverberantPage ==");
             Assert.Contains("Tabs: [Nachhallzeit] | Lautstärke | Anwendungen", screen);
+            Assert.DoesNotContain("popup", screen);
             app.Do("tab 3");
             app.Do("tab 1");
             app.WaitForScreen("== ReverberantPage ==");
