@@ -34,6 +34,18 @@ namespace Launcher
             Looper.MainLooper.WaitForIdle();
         }
 
+        /// <summary>Runs a touch command as soon as what it touches is shown (within 5 s), as a user waits for the
+        /// screen; returns the error when it still cannot be done.</summary>
+        public static string Run(string command)
+        {
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            string error;
+            while ((error = Screen.Current.Execute(command)) != null && waited.Elapsed.TotalSeconds < 5)
+                Thread.Sleep(50);
+            Settle();
+            return error;
+        }
+
         public static void Main()
         {
             Start();
@@ -51,7 +63,7 @@ namespace Launcher
                 else
                 {
                     Console.WriteLine("> " + line);
-                    var error = Screen.Current.Execute(line);
+                    var error = Run(line);
                     if (error != null)
                         Console.WriteLine("! " + error);
                 }

@@ -47,16 +47,7 @@ namespace App.Tests
 
         public string Screen => Xamarin.Forms.Platform.Android.Screen.Current.Render();
 
-        /// <summary>Runs a touch command as soon as what it touches is shown (within 5 s).</summary>
-        public void Do(string command)
-        {
-            var clock = Stopwatch.StartNew();
-            string error;
-            while ((error = Xamarin.Forms.Platform.Android.Screen.Current.Execute(command)) != null && clock.Elapsed.TotalSeconds < 5)
-                Thread.Sleep(50);
-            Assert.Null(error);
-            Launcher.Program.Settle();
-        }
+        public void Do(string command) => Assert.Null(Launcher.Program.Run(command));
 
         /// <summary>On the measure page: calibrates on the input's quiet start, then measures its decay.</summary>
         public string Measure()
