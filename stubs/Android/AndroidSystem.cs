@@ -45,8 +45,6 @@ namespace Android.OS
 
         public static Looper MainLooper => main.Value;
 
-        public static List<Exception> UnhandledExceptions { get; } = new List<Exception>();
-
         public SynchronizationContext Context { get; }
 
         Looper()
@@ -113,8 +111,6 @@ namespace Android.OS
             }
             catch (Exception ex)
             {
-                lock (UnhandledExceptions)
-                    UnhandledExceptions.Add(ex);
                 Console.Error.WriteLine("E/AndroidRuntime: FATAL EXCEPTION: main " + ex);
             }
         }

@@ -310,18 +310,20 @@ namespace Xamarin.Forms.Platform.Android
             return Same(NameOf(element));
         }
 
+        /// <summary>The element and its shown descendants.</summary>
+        static IEnumerable<Element> Walk(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                yield break;
+            yield return element;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                foreach (var descendant in Walk(child))
+                    yield return descendant;
+        }
+
         IEnumerable<Element> Touchable()
         {
             var top = TopPage;
-            IEnumerable<Element> Walk(Element element)
-            {
-                if (element is VisualElement visual && !visual.IsVisible)
-                    yield break;
-                yield return element;
-                foreach (var child in ((IElementController)element).LogicalChildren)
-                    foreach (var descendant in Walk(child))
-                        yield return descendant;
-            }
             var elements = Walk(top);
             if (NavigationPage.GetTitleView(top) is View titleView)
                 elements = Walk(titleView).Concat(elements);
@@ -338,24 +340,17 @@ namespace Xamarin.Forms.Platform.Android
             return null;
         }
 
+        /// <summary>The first T in the found element, else in its nearest ancestor that holds one.</summary>
         T FindNear<T>(string target) where T : Element
         {
             var element = target == null ? TopPage : Find(target);
             for (var e = element; e != null; e = e.Parent)
             {
-                var found = Touchable().SkipWhile(x => x != e).TakeWhile(x => x == e || IsDescendant(x, e)).OfType<T>().FirstOrDefault();
+                var found = Walk(e).OfType<T>().FirstOrDefault();
                 if (found != null)
                     return found;
             }
             return null;
-        }
-
-        static bool IsDescendant(Element element, Element ancestor)
-        {
-            for (var e = element.Parent; e != null; e = e.Parent)
-                if (e == ancestor)
-                    return true;
-            return false;
         }
 
         #endregion
