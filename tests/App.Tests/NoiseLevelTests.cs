@@ -36,6 +36,8 @@ namespace App.Tests
             app.WaitForScreen("-- popup CalibrateView --");
             app.Do("tap close.svg");
             var quiet = WaitForReading(app, v => true)[0];
+            Assert.InRange(quiet, 40, 49);
+            app.WaitForScreen("So laut wie Vogelgezwitscher");
 
             Environment.SetEnvironmentVariable("AUDIO_INPUT", TestAudio.Tone(0.1));
             app.Do("tap Reset");

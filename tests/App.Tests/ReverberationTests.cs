@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using App.Code;
@@ -32,9 +33,13 @@ namespace App.Tests
             screen = app.Measure();
             Assert.Contains("[toast] Erzeugen Sie nach dem Tippen auf Messen", app.Output);
 
-            Assert.InRange(Seconds(screen, "Gemessen"), 1.08, 1.32);
-            Assert.Equal(Math.Round(AudioMath.T(3, 6, 5, RequirementGroupEnum.A4), 2), Seconds(screen, "Benötigt"));
+            var measured = Seconds(screen, "Gemessen");
+            var required = Seconds(screen, "Benötigt");
+            Assert.InRange(measured, 1.08, 1.32);
+            Assert.Equal(Math.Round(AudioMath.T(3, 6, 5, RequirementGroupEnum.A4), 2), required);
+            Assert.InRange(int.Parse(Regex.Match(screen, @"(\d+) %").Groups[1].Value), measured / required * 100 - 2, measured / required * 100 + 2);
             Assert.Contains("(chart 340x340)", screen);
+            Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "result-wave.png")));
             Assert.Matches(@"- \d+ x Deckensegel \| 120 x 120 cm", screen);
 
             app.Do("tap Stellwand");
