@@ -17,8 +17,6 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Resx = App.Properties;
-
 [assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
 namespace App
@@ -50,9 +48,9 @@ namespace App
             {
                 Children =
                 {
-                    new Code.Base.NavigationPage(new ReverberantPage()) { Title = GetString("TitleReverberation") },
-                    new Code.Base.NavigationPage(new NoiseLevelPage()) { Title = GetString("TitleNoiseLevel") },
-                    new Code.Base.NavigationPage(new AppliancePage()) { Title = GetString("TitleAppliances") }
+                    new Code.Base.NavigationPage(new ReverberantPage()) { Title = this.GetResourceString("TitleReverberation") },
+                    new Code.Base.NavigationPage(new NoiseLevelPage()) { Title = this.GetResourceString("TitleNoiseLevel") },
+                    new Code.Base.NavigationPage(new AppliancePage()) { Title = this.GetResourceString("TitleAppliances") }
                 }
             };
 
@@ -97,11 +95,6 @@ namespace App
             {
                 page.ShowAppearingToastMessage();
             }
-        }
-
-        private static string GetString(string name)
-        {
-            return Resx.Resources.ResourceManager.GetStringByPlatformCulture(name, Device.RuntimePlatform);
         }
     }
 }
