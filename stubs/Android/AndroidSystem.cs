@@ -161,7 +161,8 @@ namespace Android.App
     }
 
     /// <summary>The system side of an app's start and end: the app runs in the device's locale; the main launcher
-    /// activity of the package is created on the main thread, and stopped and destroyed there when the app ends.</summary>
+    /// activity of the package is created on the main thread, and stopped and destroyed there when the app ends;
+    /// the app ends once the main thread has run what that queued (a last save of the settings).</summary>
     public static class ActivityThread
     {
         static Activity current;
@@ -190,6 +191,7 @@ namespace Android.App
                 current?.PerformDestroy();
                 current = null;
             });
+            Android.OS.Looper.MainLooper.WaitForIdle();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -61,23 +62,23 @@ namespace App.Tests
         {
             var input = TestAudio.Tone(0.01);
             string home;
-            double calibrated;
+            double raw;
             using (var app = new AppDriver(audioInput: input))
             {
                 home = app.Home;
                 app.Do("tab Lautstärke");
                 app.WaitForScreen("-- popup CalibrateView --");
-                var raw = WaitForReading(app, v => true)[0];
+                raw = WaitForReading(app, v => true)[0];
                 app.Do("step ValueStepper = 3");
                 app.WaitForScreen($"{raw + 3}\ndB\n(+3)");
-                app.Do("tap close.svg");
-                calibrated = WaitForReading(app, v => v[0] == raw + 3)[0];
             }
 
+            // The popup's closing at the app's end saved the offset: the store reads back.
+            Assert.Contains("DbOffset", File.ReadAllText(Path.Combine(home, ".local", "share", "PropertyStore.forms")));
             using (var app = new AppDriver(audioInput: input, home: home))
             {
                 app.Do("tab Lautstärke");
-                Assert.Equal(calibrated, WaitForReading(app, v => true)[0]);
+                Assert.Equal(raw + 3, WaitForReading(app, v => true)[0]);
                 Assert.DoesNotContain("CalibrateView", app.Screen);
             }
         }
