@@ -57,15 +57,18 @@ namespace App.Code.Audio
             var levels = new List<double>();
             for (var start = 0; start + blockSize <= samples.Count; start += blockSize)
             {
-                var meanSquare = samples.Skip(start).Take(blockSize).Sum(sample => (double)sample * sample) / blockSize;
-                levels.Add(AudioMath.PdB(meanSquare) + BaseMeasure.DbOffset);
+                double sumOfSquares = 0;
+                for (var i = start; i < start + blockSize; i++)
+                    sumOfSquares += (double)samples[i] * samples[i];
+                levels.Add(AudioMath.PdB(sumOfSquares / blockSize) + BaseMeasure.DbOffset);
             }
 
             var points = levels
                 .Select((level, index) => new { Time = (index + 0.5) * BlockMilliseconds / 1000.0, Level = level })
                 .Where(point => !double.IsInfinity(point.Level) && !double.IsNaN(point.Level))
                 .ToList();
-            var loudest = points.Count > 0 ? points.IndexOf(points.OrderByDescending(point => point.Level).First()) : 0;
+            var maxLevel = points.Count > 0 ? points.Max(point => point.Level) : double.NaN;
+            var loudest = points.Count > 0 ? points.FindIndex(point => point.Level == maxLevel) : 0;
             var decay = points.Skip(loudest).ToList();
 
             double slope = 0, intercept = 0;
@@ -80,7 +83,7 @@ namespace App.Code.Audio
 
             var canvas = _args.Canvas;
             var duration = Math.Max(levels.Count * BlockMilliseconds / 1000.0, 0.001);
-            var top = points.Count > 0 ? points.Max(point => point.Level) + 5 : _args.BackgroundNoiseLevel + 60;
+            var top = points.Count > 0 ? maxLevel + 5 : _args.BackgroundNoiseLevel + 60;
             var bottom = Math.Min(_args.BackgroundNoiseLevel, points.Count > 0 ? points.Min(point => point.Level) : _args.BackgroundNoiseLevel) - 5;
             float X(double time) => (float)(time / duration * _args.ImageWidth);
             float Y(double level) => (float)((top - level) / (top - bottom) * _args.ImageHeight);
