@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using App.Code.Models;
 using Newtonsoft.Json;
 using Xunit;
@@ -65,8 +63,7 @@ namespace App.Tests
             var screen = app.WaitForScreen("PRODUKTVORSCHLÄGE");
             Assert.Contains("== MeasurementPage (modal) ==\nBüro Nord", screen.Replace("\r", ""));
             Assert.Contains("Besprechungsraum\nLänge: 5,0 m\nBreite: 4,0 m\nHöhe: 3,0 m", screen.Replace("\r", ""));
-            var measured = double.Parse(Regex.Match(screen, @"Gemessen\s+([\d,]+) s").Groups[1].Value, CultureInfo.GetCultureInfo("de-DE"));
-            Assert.InRange(measured, 0.76, 0.84);
+            Assert.InRange(ReverberationTests.Seconds(screen, "Gemessen"), 0.76, 0.84);
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace App.Tests
 {
     public class ReverberationTests
     {
-        static double Seconds(string screen, string label) =>
+        internal static double Seconds(string screen, string label) =>
             double.Parse(Regex.Match(screen, label + @"\s+([\d,]+) s").Groups[1].Value, CultureInfo.GetCultureInfo("de-DE"));
 
         [Fact]
