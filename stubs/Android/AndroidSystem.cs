@@ -78,9 +78,12 @@ namespace Android.OS
 
         public void Invoke(Action action) => Invoke(() => { action(); return true; });
 
-        /// <summary>Waits until the main thread has run what is queued now and then its idle handlers.</summary>
+        /// <summary>Waits until the main thread has run what is queued now and then its idle handlers; on the main
+        /// thread itself (QuitApplication) that runs as soon as the current work returns.</summary>
         public void WaitForIdle()
         {
+            if (IsCurrentThread)
+                return;
             var idle = new ManualResetEventSlim();
             Post(() => idleWaiters.Add(idle));
             idle.Wait();
