@@ -76,7 +76,7 @@ namespace App.Tests
             return value;
         }
 
-        static void CopyFolder(string from, string to)
+        internal static void CopyFolder(string from, string to)
         {
             foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
             {

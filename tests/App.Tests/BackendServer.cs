@@ -5,15 +5,15 @@ using Microsoft.AspNetCore.Builder;
 
 namespace App.Tests
 {
-    /// <summary>The backend stand-in on 127.0.0.1, publishing the product-data release of the repository.</summary>
+    /// <summary>The backend stand-in on 127.0.0.1, publishing the product-data release of the repository, or the given release folder.</summary>
     public sealed class BackendServer : IDisposable
     {
         readonly WebApplication server;
 
-        public BackendServer()
+        public BackendServer(string release = null)
         {
             Outbox = Directory.CreateTempSubdirectory("outbox").FullName;
-            Environment.SetEnvironmentVariable("RELEASE_DIR", Release);
+            Environment.SetEnvironmentVariable("RELEASE_DIR", release ?? Release);
             Environment.SetEnvironmentVariable("OUTBOX_DIR", Outbox);
             server = global::Backend.Build(new[] { "--urls", "http://127.0.0.1:0" });
             server.StartAsync().GetAwaiter().GetResult();

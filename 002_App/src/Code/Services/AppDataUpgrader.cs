@@ -62,9 +62,9 @@ namespace App.Code.Services
             {
                 try
                 {
-                    var client = this.getHttpClient();
+                    using var client = this.getHttpClient();
 
-                    var httpResponse = await client.GetAsync($"check/{this.CurrentVersion.ToString(2)}");
+                    using var httpResponse = await client.GetAsync($"check/{this.CurrentVersion.ToString(2)}");
 
                     if (httpResponse.IsSuccessStatusCode)
                     {
@@ -87,11 +87,11 @@ namespace App.Code.Services
 
             try
             {
-                var client = this.getHttpClient();
+                using var client = this.getHttpClient();
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/zip"));
 
-                var httpResponse = await client.GetAsync(new Uri(url));
+                using var httpResponse = await client.GetAsync(new Uri(url));
 
                 if (httpResponse.IsSuccessStatusCode)
                 {
@@ -101,6 +101,10 @@ namespace App.Code.Services
                     {
                         await httpResponse.Content.CopyToAsync(fs);
                     }
+                }
+                else
+                {
+                    httpResponse.EnsureSuccessStatusCode();
                 }
             }
             catch (Exception ex)
@@ -123,16 +127,23 @@ namespace App.Code.Services
             }
             else
             {
-                using (var zip = new ZipFile(downloadResult.TempFilePath))
+                try
                 {
-                    if (!zip.TestArchive(true))
+                    using (var zip = new ZipFile(downloadResult.TempFilePath))
                     {
-                        throw new Exception("Ein schwerwiegender Fehler ist aufgetreten. Produktdaten sind fehlerhaft.");
+                        if (!zip.TestArchive(true))
+                        {
+                            throw new Exception("Ein schwerwiegender Fehler ist aufgetreten. Produktdaten sind fehlerhaft.");
+                        }
                     }
-                }
 
-                var zipper = new FastZip();
-                zipper.ExtractZip(downloadResult.TempFilePath, appDataDirectory, FastZip.Overwrite.Always, null, null, null, true, true);
+                    var zipper = new FastZip();
+                    zipper.ExtractZip(downloadResult.TempFilePath, appDataDirectory, FastZip.Overwrite.Always, null, null, null, true, false);
+                }
+                finally
+                {
+                    File.Delete(downloadResult.TempFilePath);
+                }
                 DataUpdated?.Invoke(this, null);
             }
         }
