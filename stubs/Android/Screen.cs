@@ -385,11 +385,13 @@ namespace Xamarin.Forms.Platform.Android
                 var link = Links(web).FirstOrDefault(l => string.Equals(l.Text, target, StringComparison.OrdinalIgnoreCase));
                 if (link.Url != null)
                 {
+                    // As a web view does, the link is taken relative to the page's base URL.
+                    var url = web.Source is HtmlWebViewSource { BaseUrl: string baseUrl } ? new Uri(new Uri(baseUrl), link.Url).AbsoluteUri : link.Url;
                     var controller = (IWebViewController)web;
-                    var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, link.Url);
+                    var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, url);
                     controller.SendNavigating(navigating);
                     if (!navigating.Cancel)
-                        controller.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, link.Url, WebNavigationResult.Success));
+                        controller.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Success));
                     return null;
                 }
             }

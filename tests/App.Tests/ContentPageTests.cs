@@ -9,6 +9,7 @@ namespace App.Tests
         public void ApplianceOpensItsContentPageWhoseLinkGoesToTheBrowser()
         {
             using var app = new AppDriver(installData: true);
+            File.AppendAllText(Path.Combine(app.DataPath, "AppData", "Anwendungen", "Grossraumbuero.html"), "<p><a href=\"#oben\">Nach oben</a></p>");
             app.Do("tab Anwendungen");
             app.Do("tap Großraumbüro");
 
@@ -16,6 +17,10 @@ namespace App.Tests
             Assert.Contains("Im Großraumbüro mindern Absorber den Lärm", screen);
             app.Do("tap Mehr erfahren");
             app.WaitForOutput("[browser] https://www.example.com/grossraumbuero");
+            // An in-page link of the local content keeps the page and opens nothing.
+            app.Do("tap Nach oben");
+            Assert.Contains("== ApplianceProductContentPage ==", app.WaitForScreen("[link Nach oben]"));
+            Assert.DoesNotContain("FATAL", app.Output);
             app.Do("back");
             Assert.Contains("== AppliancePage ==", app.Screen);
         }

@@ -41,8 +41,8 @@ namespace App.Pages
                 var url = e.Url.Substring(e.Url.IndexOf("#", StringComparison.OrdinalIgnoreCase) + 1);
                 if (url.StartsWith("http", StringComparison.OrdinalIgnoreCase))
                     await Browser.OpenAsync(url);
-                else
-                    await Launcher.OpenAsync(new Uri(url));
+                else if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
+                    await Launcher.OpenAsync(uri);
             }
         }
     }
