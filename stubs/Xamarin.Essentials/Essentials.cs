@@ -31,7 +31,8 @@ namespace Xamarin.Essentials
 
         public static string VersionString => Platform.AppAssembly?.GetName().Version.ToString(3);
 
-        public static AppTheme RequestedTheme => AppTheme.Light;
+        /// <summary>The phone's system theme, light unless switched.</summary>
+        public static AppTheme RequestedTheme { get; set; } = AppTheme.Light;
     }
 
     public enum DisplayOrientation { Unknown, Portrait, Landscape }

@@ -43,6 +43,7 @@ namespace App.Code.Base
             } else
             {
                 BarBackgroundColor = Color.FromHex("#ffffff");
+                BarTextColor = Color.Default;
             }
         }
     }
