@@ -20,6 +20,12 @@ namespace App.Tests
             app.Do("type Name =");
             Assert.EndsWith("[Abbrechen]\n[Speichern] (disabled)", app.Screen.Replace("\r", ""));
             app.Do("type Name = Büro Nord");
+            // Saving fails while the measurements folder is missing; the popup stays for another try.
+            Directory.Delete(Path.Combine(app.DataPath, "Measurements"));
+            app.Do("tap Speichern");
+            app.WaitForOutput("[alert] Fehler: ");
+            Assert.EndsWith("[Abbrechen]\n[Speichern]", app.Screen.Replace("\r", ""));
+            Directory.CreateDirectory(Path.Combine(app.DataPath, "Measurements"));
             app.Do("tap Speichern");
             app.WaitForOutput("[toast] Die Messung wurde gespeichert.");
 

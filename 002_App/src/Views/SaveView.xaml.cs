@@ -49,6 +49,11 @@ namespace App.Views
             }
             catch (Exception ex)
             {
+                ProcessSaveIndicator.IsRunning = false;
+                ProcessSaveIndicator.IsVisible = false;
+                SaveButton.IsEnabled = true;
+                CancelButton.IsVisible = true;
+
                 await HandleException("SaveButton_Clicked", ex);
             }
         }
