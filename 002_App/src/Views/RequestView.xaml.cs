@@ -50,13 +50,13 @@ namespace App.Views
 
             try
             {
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 client.MaxResponseContentBufferSize = 256000;
 
                 var request = new WebApiRequestModel().Construct(Model);
                 request.Measurement.Image = GetImageBytes?.Invoke();
                 var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-                var response = await client.PostAsync(new Uri(AppSettings.RequestWebserviceUrl), content);
+                using var response = await client.PostAsync(new Uri(AppSettings.RequestWebserviceUrl), content);
 
                 if (response.IsSuccessStatusCode)
                 {
