@@ -46,6 +46,10 @@ namespace App.Tests
             var loud = WaitForReading(app, v => v[0] > quiet + 10);
             Assert.InRange(loud[0] - quiet, 18, 22);
             Assert.True(loud[1] <= loud[2] && loud[2] <= loud[3], string.Join(" ", loud));
+            // A 63 Hz tone of the same amplitude reads at least the 26 dB that the equalizer cuts there below it.
+            Environment.SetEnvironmentVariable("AUDIO_INPUT", TestAudio.Tone(0.1, frequency: 63));
+            app.Do("tap Reset");
+            WaitForReading(app, v => v[0] < loud[0] - 26);
 
             app.Do("tap Stopp");
             app.WaitForOutput("[toast] Die Messung wurde angehalten.");

@@ -9,8 +9,8 @@ namespace App.Tests
     {
         const int Rate = 44100;
 
-        public static string Tone(double amplitude, double seconds = 2) =>
-            Write(i => amplitude * Math.Sin(2 * Math.PI * 1000 * i / Rate), seconds);
+        public static string Tone(double amplitude, double seconds = 2, double frequency = 1000) =>
+            Write(i => amplitude * Math.Sin(2 * Math.PI * frequency * i / Rate), seconds);
 
         /// <summary>Quiet noise, then a burst that decays exponentially with the given RT60, then quiet noise.</summary>
         public static string Decay(double rt60, double quietSeconds = 3, double noise = 0.001)

@@ -42,6 +42,7 @@ namespace App.Code.Audio
             {
                 _reader = new RawWaveReader(_recorder.GetAudioFileStream(), new NAudio.Wave.WaveFormat(_recorder.AudioStreamDetails.SampleRate, _recorder.AudioStreamDetails.BitsPerSample, _recorder.AudioStreamDetails.ChannelCount));
                 SampleBlock sampleBlock = new SampleBlock(_recorder.AudioStreamDetails.SampleRate, 200);
+                var equalizer = new Equalizer(_reader.WaveFormat);
                 double dbSum = 0;
                 int dbCalls = 0;
                 while (IsRunning)
@@ -54,9 +55,6 @@ namespace App.Code.Audio
                         sampleBlock.Add(sample[0]);
                         if (sampleBlock.IsFull)
                         {
-                            // A new Equalizer for each block starts every block with zeroed filter
-                            // state.
-                            var equalizer = new Equalizer(_reader.WaveFormat);
                             equalizer.ApplyFilters(sampleBlock, 1);
                             var dbValue = AudioMath.PdB(sampleBlock.Select(sample => Math.Pow(sample, 2)).Sum() / sampleBlock.Count);
                             // Silent blocks (negative infinity) and NaN are skipped so they do not
@@ -95,9 +93,10 @@ namespace App.Code.Audio
             _reader?.Dispose();
         }
 
-        public override void Dispose()
+        public override async void Dispose()
         {
             base.Dispose();
+            await StopAsync();
         }
 
         public async Task ResetAsync(bool automaticallyStart = true)
