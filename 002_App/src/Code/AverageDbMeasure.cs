@@ -55,11 +55,11 @@ namespace App.Code
             if (rawSamples.Any())
             {
                 var powerSamples = rawSamples.Select(sample => Math.Pow(sample, 2)).ToList();
-                var averagePowerSample = powerSamples.Sum() / rawSamples.Count;
 
                 // offset to avoid DB = 0
                 var offset = 0.000_000_000_000_158_49f;
                 powerSamples[0] += offset;
+                var averagePowerSample = powerSamples.Sum() / rawSamples.Count;
 
                 return AudioMath.PdB(averagePowerSample) + DbOffset;
             }

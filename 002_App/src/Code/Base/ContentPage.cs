@@ -88,7 +88,7 @@ namespace App.Code.Base
            });
 
         public static readonly BindableProperty AppearingToastMessageOnlyOnceProperty = BindableProperty.Create(
-           propertyName: "AppearingToastMessageResName",
+           propertyName: "AppearingToastMessageOnlyOnce",
            returnType: typeof(bool),
            declaringType: typeof(ContentPage),
            defaultValue: null,

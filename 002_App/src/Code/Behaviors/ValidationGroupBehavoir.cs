@@ -36,11 +36,9 @@ namespace App.Code.Behaviors
         public void Update()
         {
             bool valid = true;
-            // && short-circuits, so once one member fails, the members after it are not validated
-            // and keep their previous IsValid.
             foreach (var _validationBehavor in _validationBehaviors)
             {
-                valid = valid && _validationBehavor.Validate();
+                valid = _validationBehavor.Validate() && valid;
             }
             IsValid = valid;
         }
