@@ -98,7 +98,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
 
-        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+        public OSAppTheme RequestedTheme => Xamarin.Essentials.AppInfo.RequestedTheme == Xamarin.Essentials.AppTheme.Dark ? OSAppTheme.Dark : OSAppTheme.Light;
 
         public string RuntimePlatform => Device.Android;
 
