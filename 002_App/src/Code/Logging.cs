@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 
 namespace App.Code
 {
@@ -11,6 +12,6 @@ namespace App.Code
 
     public interface ILogManager
     {
-        ILogger GetLogger(string name);
+        ILogger GetLogger([CallerFilePath] string name = "");
     }
 }

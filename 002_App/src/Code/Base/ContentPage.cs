@@ -113,7 +113,7 @@ namespace App.Code.Base
 
         #region Error handling
 
-        public ILogger Logger => DependencyService.Get<ILogManager>().GetLogger("/Users/devuser/Projects/Sample/Acoustic App/main/Source/App/App/Code/Base/ContentPage.cs");
+        public ILogger Logger => DependencyService.Get<ILogManager>().GetLogger();
 
         /// <summary>
         /// The error is passed to the app-wide handler before the alert. Awaiting this waits until

@@ -14,7 +14,7 @@ namespace App.Code.Base
     /// </summary>
     public class PopupPage : Rg.Plugins.Popup.Pages.PopupPage
     {
-        public ILogger Logger => DependencyService.Get<ILogManager>().GetLogger("/Users/devuser/Projects/Sample/Acoustic App/main/Source/App/App/Code/Base/PopupPage.cs");
+        public ILogger Logger => DependencyService.Get<ILogManager>().GetLogger();
 
         internal async Task HandleException(string source, Exception ex)
         {
