@@ -69,9 +69,9 @@ namespace App.Code.Audio
                                 // This averages dB values, not power. Example: -40 and -60 average
                                 // to -50.
                                 _avgValue = dbSum / dbCalls;
-                                // The +100 shift turns levels of 0 dB or less into a positive
+                                // The DbOffset shift turns levels of 0 dB or less into a positive
                                 // display value. Example: -55 is shown as 45.
-                                RefreshDbValue?.Invoke(dbValue + 100, _minValue + 100, _maxValue + 100, _avgValue + 100);
+                                RefreshDbValue?.Invoke(dbValue + DbOffset, _minValue + DbOffset, _maxValue + DbOffset, _avgValue + DbOffset);
                             }
 
                             sampleBlock.Clear();
