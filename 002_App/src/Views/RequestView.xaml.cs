@@ -37,8 +37,6 @@ namespace App.Views
             {
                 CompanyEntry.Focus();
             }
-
-            var alwaysReference = SendButton.TextColor;
         }
 
         private async void SendButton_Clicked(object sender, EventArgs e)

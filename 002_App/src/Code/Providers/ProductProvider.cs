@@ -60,8 +60,7 @@ namespace App.Code.Providers
                 {
                     if (dimension.AbsorptionSurface != null && dimension.AbsorptionSurface > 0)
                     {
-                        double c = adiff;
-                        var count = (int) (c / dimension.AbsorptionSurface);
+                        var count = (int) (adiff / dimension.AbsorptionSurface);
                         if (count > 0)
                             result.Add(new ProductSuggestionListItem() { Product = product, Amount = count, Dimension = dimension.Dimension });
                     }
