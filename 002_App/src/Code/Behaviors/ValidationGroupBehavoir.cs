@@ -36,9 +36,9 @@ namespace App.Code.Behaviors
         public void Update()
         {
             bool valid = true;
-            foreach (var _validationBehavor in _validationBehaviors)
+            foreach (var validationBehavior in _validationBehaviors)
             {
-                valid = _validationBehavor.Validate() && valid;
+                valid = validationBehavior.Validate() && valid;
             }
             IsValid = valid;
         }
